@@ -23,8 +23,8 @@ namespace Leveleditor {
 			// we drop something, calculate the maptile mouse points
 			Rectangle rect = TargetSquare(e.X, e.Y);
 
-			// we dragged before
-			int layer = layerForCopying;
+			// the layers checked for copying
+			int layer = GetLayerSelection();
 
 			// the target to evaluate
 			int underMouse = GetMapIndexForRect(rect);
