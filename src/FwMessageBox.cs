@@ -21,6 +21,7 @@ namespace Leveleditor
 			FormBorderStyle = FormBorderStyle.FixedDialog;
 			MaximizeBox = MinimizeBox = ShowInTaskbar = false;
 			StartPosition = FormStartPosition.CenterScreen;
+			TopMost = true;
 			ClientSize = new Size(420, 150);
 
 			message = new Label();

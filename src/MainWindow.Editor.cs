@@ -184,10 +184,16 @@ namespace Leveleditor
 		private void OpenHelp(object sender, EventArgs e)
 		{
 			string helpFile = GetUserDataPath() + Declarations.helpFile;
-			if (File.Exists(helpFile))
-				Process.Start(helpFile);
-			else
-				new FwMessageBox(nLocale("helpNotFound"), nLocale("Error")).Show();
+			try {
+				if (File.Exists(helpFile)) {
+					Process.Start(helpFile);
+					return;
+				}
+			}
+			catch (System.ComponentModel.Win32Exception) {
+				// no viewer for the help file on this system
+			}
+			new FwMessageBox(nLocale("helpNotFound"), nLocale("Error")).Show();
 		}
 		#endregion
 
