@@ -15,11 +15,7 @@ namespace Leveleditor
 
 		public EditBasisDialog(ref List<string> unitNames, ref List<int> checkedIndices, bool newBases, bool allBases)
 		{
-			Text = MainWindow.nLocale("Base");
-			FormBorderStyle = FormBorderStyle.FixedDialog;
-			MaximizeBox = MinimizeBox = ShowInTaskbar = false;
-			StartPosition = FormStartPosition.CenterParent;
-			ClientSize = new Size(300, 380);
+			FwMessageBox.SetUpDialog(this, MainWindow.nLocale("Base"), new Size(300, 380));
 
 			checkedListBox1 = new CheckedListBox();
 			checkedListBox1.CheckOnClick = true;
@@ -39,18 +35,6 @@ namespace Leveleditor
 			Controls.Add(applyNewBases);
 			Controls.Add(applyAllBases);
 
-			Button ok = new Button();
-			ok.Text = "OK";
-			ok.DialogResult = DialogResult.OK;
-			ok.SetBounds(112, 342, 80, 26);
-			Button cancel = new Button();
-			cancel.Text = "Cancel";
-			cancel.DialogResult = DialogResult.Cancel;
-			cancel.SetBounds(208, 342, 80, 26);
-			Controls.Add(ok);
-			Controls.Add(cancel);
-			AcceptButton = ok;
-			CancelButton = cancel;
 		}
 	}
 }

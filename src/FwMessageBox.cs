@@ -48,6 +48,31 @@ namespace Leveleditor
 			}
 		}
 
+		/// <summary>
+		/// Makes the form a fixed dialog of the given size with OK and Cancel at its bottom right.
+		/// </summary>
+		internal static void SetUpDialog(Form dialog, string caption, Size size)
+		{
+			dialog.Text = caption;
+			dialog.FormBorderStyle = FormBorderStyle.FixedDialog;
+			dialog.MaximizeBox = dialog.MinimizeBox = dialog.ShowInTaskbar = false;
+			dialog.StartPosition = FormStartPosition.CenterParent;
+			dialog.ClientSize = size;
+			int top = size.Height - 38;
+			Button ok = new Button();
+			ok.Text = "OK";
+			ok.DialogResult = DialogResult.OK;
+			ok.SetBounds(dialog.ClientSize.Width - 188, top, 80, 26);
+			Button cancel = new Button();
+			cancel.Text = "Cancel";
+			cancel.DialogResult = DialogResult.Cancel;
+			cancel.SetBounds(dialog.ClientSize.Width - 92, top, 80, 26);
+			dialog.Controls.Add(ok);
+			dialog.Controls.Add(cancel);
+			dialog.AcceptButton = ok;
+			dialog.CancelButton = cancel;
+		}
+
 		private void ButtonClick(object sender, System.EventArgs e)
 		{
 			DialogResult = ((Button)sender).DialogResult;

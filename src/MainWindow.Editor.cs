@@ -92,21 +92,10 @@ namespace Leveleditor
 			mapInfo.moneyPlayer1 = mapInfo.moneyPlayer2 = Declarations.DefaultMoney;
 			mapInfo.mapName = nLocale("neueKarteName");
 			string newMap = GetUserDataPath() + Declarations.mapPath + "newMap";
-			bool created;
-			try {
+			ShowMapOrFail(delegate {
 				Directory.CreateDirectory(GetUserDataPath() + Declarations.mapPath);
-				created = WriteMapToFile(newMap, false) && ReadMapFromFile(newMap + Declarations.MapExt);
-			}
-			catch (Exception) {
-				created = false;
-			}
-			if (created) {
-				ShowMap();
-			}
-			else {
-				ShowEmptyMap();
-				new FwMessageBox(nLocale("newMapCreationFailed"), nLocale("Error")).Show();
-			}
+				return WriteMapToFile(newMap, false) && ReadMapFromFile(newMap + Declarations.MapExt);
+			}, "newMapCreationFailed");
 		}
 
 		private void OpenMap(object sender, EventArgs e)
@@ -123,19 +112,27 @@ namespace Leveleditor
 		{
 			InvalidateTooltipCursor();
 			ResetMap();
-			bool loaded;
+			ShowMapOrFail(delegate { return ReadMapFromFile(filename); }, "Load");
+		}
+
+		/// <summary>
+		/// Shows the map when reading it succeeds; else an empty map and the failure message.
+		/// </summary>
+		private void ShowMapOrFail(Func<bool> readMap, string failureId)
+		{
+			bool read;
 			try {
-				loaded = ReadMapFromFile(filename);
+				read = readMap();
 			}
 			catch (Exception) {
-				loaded = false;
+				read = false;
 			}
-			if (loaded) {
+			if (read) {
 				ShowMap();
 			}
 			else {
 				ShowEmptyMap();
-				new FwMessageBox(nLocale("Load"), nLocale("Error")).Show();
+				new FwMessageBox(nLocale(failureId), nLocale("Error")).Show();
 			}
 		}
 

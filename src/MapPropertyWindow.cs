@@ -21,11 +21,7 @@ namespace Leveleditor
 		public MapPropertyWindow(string name, int money1, int money2, string terrainName, int maxUnits,
 			string[] buildings1, string[] buildings2, string[] units1, string[] units2)
 		{
-			Text = "Map properties";
-			FormBorderStyle = FormBorderStyle.FixedDialog;
-			MaximizeBox = MinimizeBox = ShowInTaskbar = false;
-			StartPosition = FormStartPosition.CenterParent;
-			ClientSize = new Size(440, 600);
+			FwMessageBox.SetUpDialog(this, "Map properties", new Size(440, 600));
 
 			mapName = new TextBox();
 			mapName.Text = name;
@@ -50,18 +46,6 @@ namespace Leveleditor
 			AddCounts(counts, unitRows, units1, units2);
 			Controls.Add(counts);
 
-			Button ok = new Button();
-			ok.Text = "OK";
-			ok.DialogResult = DialogResult.OK;
-			ok.SetBounds(252, 562, 80, 26);
-			Button cancel = new Button();
-			cancel.Text = "Cancel";
-			cancel.DialogResult = DialogResult.Cancel;
-			cancel.SetBounds(348, 562, 80, 26);
-			Controls.Add(ok);
-			Controls.Add(cancel);
-			AcceptButton = ok;
-			CancelButton = cancel;
 		}
 
 		private NumericUpDown NewNumber(int value, int maximum)

@@ -12,11 +12,7 @@ namespace Leveleditor
 
 		public SelectTemplateDialog()
 		{
-			Text = "Fill";
-			FormBorderStyle = FormBorderStyle.FixedDialog;
-			MaximizeBox = MinimizeBox = ShowInTaskbar = false;
-			StartPosition = FormStartPosition.CenterParent;
-			ClientSize = new Size(300, 420);
+			FwMessageBox.SetUpDialog(this, "Fill", new Size(300, 420));
 
 			selectTerrainBox = new ListView();
 			selectTerrainBox.View = View.List;
@@ -29,18 +25,6 @@ namespace Leveleditor
 			}
 			Controls.Add(selectTerrainBox);
 
-			Button ok = new Button();
-			ok.Text = "OK";
-			ok.DialogResult = DialogResult.OK;
-			ok.SetBounds(112, 384, 80, 26);
-			Button cancel = new Button();
-			cancel.Text = "Cancel";
-			cancel.DialogResult = DialogResult.Cancel;
-			cancel.SetBounds(208, 384, 80, 26);
-			Controls.Add(ok);
-			Controls.Add(cancel);
-			AcceptButton = ok;
-			CancelButton = cancel;
 		}
 	}
 }

@@ -41,6 +41,26 @@ namespace Leveleditor.Tests
 		}
 
 		[Fact]
+		public void BrokenSettingsFileIsReported()
+		{
+			File.WriteAllText(SettingsFile, "<Settings><Path><ProjPath path=\"/x/\"/></Path>");
+			w.Dispose();
+			w = new MainWindow();
+			Assert.Contains(MainWindow.nLocale("User settings currupt"), Messages());
+			Assert.Equal("/x/", Call("GetUserDataPath"));
+		}
+
+		[Fact]
+		public void NewMapFailsWhenAToolboxImageIsMissing()
+		{
+			File.Delete(GameFolder + "textures/base_red.png");
+			NewMap();
+			Assert.Contains("Could not load file " + GameFolder + "textures/base_red.png !", Messages());
+			Assert.Contains(MainWindow.nLocale("newMapCreationFailed"), Messages());
+			Assert.Empty(Buttons(1));
+		}
+
+		[Fact]
 		public void NewMapIsGrasslandWithAllToolboxPagesFilled()
 		{
 			Key(Keys.Control | Keys.N);
