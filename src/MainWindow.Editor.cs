@@ -61,7 +61,6 @@ namespace Leveleditor
 				SetProjectDirectory();
 				WriteSettingsToFile();
 			}
-			zoomTileSize = Declarations.MapTileSize;
 			zoomInButton.Enabled = false;
 			zoomInButton.ForeColor = Color.LightGray;
 			InitializeMapGraphic();
@@ -170,7 +169,6 @@ namespace Leveleditor
 		private void ShowEmptyMap()
 		{
 			ResetMap();
-			mapTiles.Clear();
 			mapInfo.sizeX = mapInfo.sizeY = 0;
 			SetupToolbox("Terrain", Declarations.TerrainPageIndex);
 			SetupToolbox("Building", Declarations.BuildingsPageIndex);
@@ -197,14 +195,12 @@ namespace Leveleditor
 		#region Drawing
 		private void InitializeMapGraphic()
 		{
-			if (gridGraphics != null) {
+			if (gridGraphics != null)
 				gridGraphics.Dispose();
-				mapGraphics.Dispose();
-			}
 			Bitmap oldImage = gridImage;
 			gridImage = new Bitmap(Math.Max(1, mapInfo.sizeX * zoomTileSize), Math.Max(1, mapInfo.sizeY * zoomTileSize));
-			gridGraphics = Graphics.FromImage(gridImage);
-			mapGraphics = Graphics.FromImage(gridImage);
+			// textures (mapGraphics) and borders (gridGraphics) are drawn on the one map bitmap
+			gridGraphics = mapGraphics = Graphics.FromImage(gridImage);
 			pictureBox.Image = gridImage;
 			if (oldImage != null)
 				oldImage.Dispose();
