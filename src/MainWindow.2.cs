@@ -566,7 +566,7 @@ namespace Leveleditor
 			tmp = new Declarations.LocaleInfo();
 			tmp.id = "emptyFilename";
 			tmp.textDe = "Bitte gib einen Dateinamen zum Speichern der Karte an!";
-			tmp.textEn = "Please enter a ";
+			tmp.textEn = "Please enter a file name to save the map!";
 			MainWindow.messageBoxTexts.Add(tmp);			
 		}
 		

@@ -319,6 +319,7 @@ namespace Leveleditor
 					building += WriteBuildingTile(ref writer, i, ref captureBuildings);
 				}
 				writer.WriteAttributeString("Building", building);
+				writer.WriteAttributeString("CaptureBuildings", captureBuildings);
 
 				string unit = "";
 				for (int i = 0; i < mapTiles.Count; i++) {
@@ -397,6 +398,7 @@ namespace Leveleditor
 				}
 			}
 			List<string> data = ReadDataTable(ref reader, out nColumns, false, "Table");
+			reader.Close();
 
 			writer.WriteStartElement("Table" + id);
 
@@ -552,8 +554,10 @@ namespace Leveleditor
 						case "Data_Tables":
 							// Data_Tables must come before Map in the file, because ReadMapElement
 							// resolves ids through the lookup table filled here.
-							if (!FillLookupTable(ref reader))
+							if (!FillLookupTable(ref reader)) {
+								reader.Close();
 								return false;
+							}
 						break;
 						case "Map":
 							ReadMapElement(ref reader);
@@ -648,8 +652,15 @@ namespace Leveleditor
 					mapTiles[tileId].SetIndexLookupTable(indexLookup + owner, Declarations.BuildingsPageIndex);
 				else
 					mapTiles[tileId].SetIndexLookupTable(indexLookup + owner - 1, Declarations.BuildingsPageIndex);
-				// Every building read from the file starts with its must-capture flag cleared.
+				// Every building read from the file starts with its must-capture flag cleared;
+				// CaptureBuildings below sets it again.
 				mapTiles[tileId].SetMustCapture(false);
+			}
+			reader.MoveToAttribute("CaptureBuildings");
+			if (reader.Name == "CaptureBuildings") {
+				string[] capture = reader.Value.Split('-');
+				for (int i = 0; i < capture.Length - 1; i++)
+					mapTiles[System.Convert.ToInt32(capture[i])].SetMustCapture(true);
 			}
 			//Einheiten
 			reader.MoveToAttribute("Unit");
@@ -842,6 +853,7 @@ namespace Leveleditor
 					FwMessageBox messageBox = new FwMessageBox(nLocale("errorReadingRegistryKey"), nLocale("Error"));
 					messageBox.Show();
 				}
+				fwKey.Close();
 			}
 			else {
 				FwMessageBox messageBox = new FwMessageBox(nLocale("errorReadingRegistryKey"), nLocale("Error"));

@@ -235,7 +235,7 @@ namespace Leveleditor {
 							return;
 						}
 					}
-					else if(mapTiles[index].GetIndexLookupTable(Declarations.BuildingsPageIndex) != -1) {
+					if(mapTiles[index].GetIndexLookupTable(Declarations.BuildingsPageIndex) != -1) {
 						// no terrain building above a red/blue tile
 						return;
 					}
@@ -432,8 +432,8 @@ namespace Leveleditor {
 						e.X < 0 && e.Y < pictureBox.Width ||
 						e.Y > pictureBox.Height && e.X < pictureBox.Width) {
 						int mapRowX = Clamp(e.X / zoomTileSize, 0, mapInfo.sizeX);
-						int mapRowY = Clamp(e.Y / zoomTileSize, 0, mapInfo.sizeY);
-						last = ((mapRowY - 1) * mapInfo.sizeX) + mapRowX;
+						int mapRowY = Clamp(e.Y / zoomTileSize, 0, mapInfo.sizeY - 1);
+						last = (mapRowY * mapInfo.sizeX) + mapRowX;
 					}
 				}
 				// too much preselections, cut it
@@ -500,6 +500,7 @@ namespace Leveleditor {
 			// Toggle after updating selectedTiles, which still used the old state above.
 			mapTiles[index].Select(!mapTiles[index].IsSelected());
 			gridGraphics.DrawRectangle(pen, mapTiles[index].GetRect());
+			pen.Dispose();
 			RedrawAdjusting(index);
 			// Reassigning the image shows the outline drawn on gridGraphics.
 			pictureBox.Image = gridImage;

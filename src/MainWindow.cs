@@ -471,6 +471,7 @@ namespace Leveleditor
 					this.applyBasisSetup = true;
 				}
 			}
+			editBasis.Dispose();
 			GC.Collect();
 		}
 
@@ -581,11 +582,11 @@ namespace Leveleditor
 							for (int i = 0; i < selectedTiles.Count; ++i)
 							{
 								// A tile with a unit gets the terrain only if CanChangeTerrain
-								// allows it. A tile with a building but no unit is never changed.
+								// allows it. A tile with a building is never changed.
 								int unitIndex = mapTiles[selectedTiles[i]].GetIndexLookupTable(Declarations.UnitPageIndex);
 								if (unitIndex != -1)
 								{
-									if (CanChangeTerrain(unitIndex, lookupIndex))
+									if (CanChangeTerrain(unitIndex, lookupIndex) && mapTiles[selectedTiles[i]].GetIndexLookupTable(Declarations.BuildingsPageIndex) == -1)
 									{
 										mapTiles[selectedTiles[i]].SetIndexLookupTable(lookupIndex, Declarations.TerrainPageIndex);
 									}
@@ -601,8 +602,8 @@ namespace Leveleditor
 							}
 							UndoSelection();
 							PaintNow();
-							Cursor = Cursors.Default;
 						}
+						Cursor = Cursors.Default;
 					}
 				}
 				else
@@ -677,6 +678,7 @@ namespace Leveleditor
 						FwMessageBox fwmb = new FwMessageBox(nLocale("Headquarters not copied"), nLocale("Info"));
 						fwmb.Show();
 						mapTiles[selectedTiles[i]].SetIndexLookupTable(-1, Declarations.BuildingsPageIndex);
+						UpdateHQCounter();
 					}
 				}
 
@@ -775,10 +777,11 @@ namespace Leveleditor
 				if (lookUpIndex > -1)
 				{
 					if (preferences.drawDebugNumbers)
-						mapGraphics.DrawString(Convert.ToString(i), new Font("Verdana", 8), Brushes.Silver, mapTiles[i].GetRect().Location);
+						mapGraphics.DrawString(Convert.ToString(i), new Font("Verdana", 8), Brushes.Silver, mapTiles[mapIndex].GetRect().Location);
 				}
 			}
 			gridGraphics.DrawRectangle(pen, mapTiles[mapIndex].GetRect());
+			pen.Dispose();
 			pictureBox.Image = gridImage;
 		}
 
@@ -892,9 +895,10 @@ namespace Leveleditor
 						
 					if (test) //OK, copy is possible
 					{
-						// Base data of the target is cleared even when no building layer is
+						// Base data of the target is cleared only when the building layer is
 						// copied.
-						mapTiles[targetIndex].ClearBasisData();
+						if ((layer & Declarations.BuildingLayer) != 0)
+							mapTiles[targetIndex].ClearBasisData();
 						//copy units
 						if (layer == Declarations.UnitsLayer ||
 							layer == Declarations.GroundUnitsLayer || 
@@ -943,6 +947,12 @@ namespace Leveleditor
 						inconsistency = true;
 						mapTiles[selectedTiles[index]].Select(false);
 					}
+				}
+				else if (deleteAfterPaste && !(selectedTiles.Contains(originIndex - diff) && IsInsideMap(originIndex, originIndex - diff, diffX, diffY)))
+				{
+					// A moved tile that lands outside the map stays where it was, unless another
+					// moved tile lands there.
+					RestoreFromBackup(originIndex, index);
 				}
 			}
 			if (inconsistency)

@@ -149,6 +149,7 @@ namespace Leveleditor.Tests
 			Selected.Sort();
 			SetField("dragOriginIndex", Selected[0]);
 			Call("PasteSelection");
+			Map.Cursor = Cursors.Hand;
 			SetField("dragOriginIndex", -1);
 		}
 

@@ -30,6 +30,9 @@ namespace Leveleditor.Tests
 			Place(0, Declarations.SeeIndex, 3, 4);
 			Assert.Equal(Declarations.UrbanIndex, Tile(3).GetIndexLookupTable(Declarations.TerrainPageIndex));
 			Assert.Equal(Declarations.UrbanIndex, Tile(4).GetIndexLookupTable(Declarations.TerrainPageIndex));
+			Place(2, 0, 3);        // soldier blue, who may stand on gravel
+			Place(0, 0, 3);        // gravel
+			Assert.Equal(Declarations.UrbanIndex, Tile(3).GetIndexLookupTable(Declarations.TerrainPageIndex));
 		}
 
 		[Fact]

@@ -27,6 +27,10 @@ namespace Leveleditor.Tests
 			Field<RubberBand>("selectionRect").leftUp = At(35, MouseButtons.Left).Location;
 			Call("MapMouseUp", Map, At(17, MouseButtons.Left));
 			Assert.Equal(new[] { 17, 18, 19, 33, 34, 35 }, Selected.ToArray());
+			SetField("drawingBox", true);
+			Field<RubberBand>("selectionRect").leftUp = At(2, MouseButtons.Left).Location;
+			Call("MapMouseUp", Map, new MouseEventArgs(MouseButtons.Left, 1, -100, 5, 0));
+			Assert.Equal(new[] { 0, 1, 2 }, Selected.ToArray());
 
 			Key(Keys.Control | Keys.A);
 			Assert.Equal(256, Selected.Count);
@@ -66,6 +70,10 @@ namespace Leveleditor.Tests
 			Assert.Equal(-1, Building(17));
 			Assert.Contains(MainWindow.nLocale("Headquarters not copied"), Messages());
 			Assert.True(Info.hasHQ1);
+			Click(40);
+			CopySelection(false);
+			Key(Keys.Escape);
+			Assert.False(Info.hasHQ1);
 		}
 
 		[Fact]
@@ -106,6 +114,20 @@ namespace Leveleditor.Tests
 		}
 
 		[Fact]
+		public void CutTilesLandingOutsideTheMapStayWhereTheyWere()
+		{
+			Place(2, 0, 5, 6);     // soldiers blue
+			Key(Keys.Escape);
+			Click(5); Click(6);
+			CopySelection(true);
+			PasteAt(15);
+			Assert.Equal(34, Unit(15));
+			Assert.Equal(-1, Unit(5));
+			Assert.Equal(34, Unit(6));
+			Assert.Equal(-1, Unit(16));
+		}
+
+		[Fact]
 		public void DraggedUnitMovesToAFreeTile()
 		{
 			Place(2, 1, 17);       // soldier red
@@ -142,6 +164,7 @@ namespace Leveleditor.Tests
 		public void FillSkipsTilesWithABuildingAndNeedsTheTerrainPage()
 		{
 			Place(1, 0, 30);
+			Place(2, 0, 30);       // soldier blue, who may stand on the fill terrain
 			Key(Keys.Escape);
 			Call("FillSelectedTiles", w, System.EventArgs.Empty);
 			Assert.Contains(MainWindow.nLocale("No tiles selected"), Messages());

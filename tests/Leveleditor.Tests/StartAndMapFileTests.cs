@@ -87,6 +87,7 @@ namespace Leveleditor.Tests
 			ShowPage(0);
 			Click(20, MouseButtons.Right);
 			Tile(2).SetBasisData(new System.Collections.Generic.List<string> { "A", "E" });
+			Tile(2).SetMustCapture(true);
 			Info.moneyPlayer1 = 1234;
 			Info.mapName = "Isle";
 			string file = SaveTo("roundtrip");
@@ -97,6 +98,7 @@ namespace Leveleditor.Tests
 			Assert.Equal(Declarations.HQId + 1, Tile(1).GetIndexLookupTable(Declarations.BuildingsPageIndex));
 			Assert.Equal(30, Tile(2).GetIndexLookupTable(Declarations.BuildingsPageIndex));
 			Assert.Equal(new[] { "A", "E" }, Tile(2).GetBasisData());
+			Assert.True(Tile(2).GetMustCaptureFlag());
 			Assert.Equal(34, Tile(17).GetIndexLookupTable(Declarations.UnitPageIndex));
 			Assert.Equal(43, Tile(18).GetIndexLookupTable(Declarations.UnitPageIndex));
 			Assert.Equal(MapTile.Direction.Up, Tile(20).GetDirection());
