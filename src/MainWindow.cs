@@ -586,7 +586,7 @@ namespace Leveleditor
 								int unitIndex = mapTiles[selectedTiles[i]].GetIndexLookupTable(Declarations.UnitPageIndex);
 								if (unitIndex != -1)
 								{
-									if (CanChangeTerrain(unitIndex, lookupIndex) && mapTiles[selectedTiles[i]].GetIndexLookupTable(Declarations.BuildingsPageIndex) == -1)
+									if (CanChangeTerrain(unitIndex, lookupIndex) && !IsBuildingUnderMouse(mapTiles[selectedTiles[i]]))
 									{
 										mapTiles[selectedTiles[i]].SetIndexLookupTable(lookupIndex, Declarations.TerrainPageIndex);
 									}
