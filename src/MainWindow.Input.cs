@@ -30,14 +30,14 @@ namespace Leveleditor {
 			int underMouse = GetMapIndexForRect(rect);
 
 			// collect the layers of the dragged maptile
-			indexLookup[0] = mapTiles[dragOriginIndex].GetIndexLookupTable(Declarations.TerrainPageIndex);
-			indexLookup[1] = mapTiles[dragOriginIndex].GetIndexLookupTable(Declarations.BuildingsPageIndex);
-			indexLookup[2] = mapTiles[dragOriginIndex].GetIndexLookupTable(Declarations.UnitPageIndex);
+			indexLookup[Declarations.TerrainPageIndex] = mapTiles[dragOriginIndex].GetIndexLookupTable(Declarations.TerrainPageIndex);
+			indexLookup[Declarations.BuildingsPageIndex] = mapTiles[dragOriginIndex].GetIndexLookupTable(Declarations.BuildingsPageIndex);
+			indexLookup[Declarations.UnitPageIndex] = mapTiles[dragOriginIndex].GetIndexLookupTable(Declarations.UnitPageIndex);
 			// && binds tighter than ||. This bails out if all three layers are empty, or the
 			// target is off the map, or the effect is None.
-			if(indexLookup[0] == -1 && 
-				indexLookup[1] == -1 &&
-				indexLookup[2] == -1 ||
+			if(indexLookup[Declarations.TerrainPageIndex] == -1 && 
+				indexLookup[Declarations.BuildingsPageIndex] == -1 &&
+				indexLookup[Declarations.UnitPageIndex] == -1 ||
 				underMouse == -1 || effect == DragDropEffects.None ) {
 				return;															// drag and drop without selected buttons which can be copied/moved
 			}
@@ -227,7 +227,7 @@ namespace Leveleditor {
 
 			// only movement in terrain and unit layer can affect tooltip cursor image
 			switch(pageIndex) {
-				case 0:
+				case Declarations.TerrainPageIndex:
 					// Terrain may only change under a unit if the unit can stand on the new
 					// terrain. A building on the tile blocks terrain changes entirely.
 					if(mapTiles[index].GetIndexLookupTable(Declarations.UnitPageIndex) != -1) {
@@ -253,15 +253,15 @@ namespace Leveleditor {
 						mapTiles[index].SetDirection(MapTile.Direction.Left);
 					}
 					break;
-				case 1:
+				case Declarations.BuildingsPageIndex:
 					mapTiles[index].ClearBasisData();
-					// The counter gets the old building index before line 245 overwrites it.
+					// The counter gets the old building index before it is overwritten below.
 					// Reordering would lose the replaced building.
 					UpdateHQCounter(selectedItemIndex, mapTiles[index].GetIndexLookupTable(pageIndex), "Toolbox");
 					// urban base _has_ to be builded above an urban
 					mapTiles[index].SetIndexLookupTable(Declarations.UrbanIndex, Declarations.TerrainPageIndex);
 					break;
-				case 2:
+				case Declarations.UnitPageIndex:
 					// As above, the old unit index is read before it is overwritten.
 					UpdateUnitCounter(selectedItemIndex, 0, mapTiles[index].GetIndexLookupTable(pageIndex), index, "Toolbox");
 					break;
@@ -514,14 +514,14 @@ namespace Leveleditor {
 		private void MapTileRightClick(object sender, MouseEventArgs e) {
 			if(e.Button == MouseButtons.Right) {
 				// right click mouse event is used to rotate left mouse click image
-				if(pictureTooltipImage == null && pageIndex == 0) {
+				if(pictureTooltipImage == null && pageIndex == Declarations.TerrainPageIndex) {
 					Rectangle rect = TargetSquare(e.X, e.Y);
 					int underMouse = GetMapIndexForRect(rect);
 					if(underMouse != -1) {
 						RotateImage(underMouse);
 					}
 				}
-				else if(toolButtonSelected != -1 && pageIndex == 0 && 
+				else if(toolButtonSelected != -1 && pageIndex == Declarations.TerrainPageIndex && 
 					toolButtonSelected <= Declarations.LastTerrainIndex) {
 						// rotate the cursor image of the selected tool button
 						string texture = pictureTooltipImage;

@@ -631,9 +631,9 @@ namespace Leveleditor
 			CreateUnitContent(data);
 			
 			// The && short-circuits: if one toolbox fails, the later ones are not set up.
-			if (SetupToolbox("Terrain", 0)
-			    && SetupToolbox("Building", 1)
-			    && SetupToolbox("Unit", 2)) {
+			if (SetupToolbox("Terrain", Declarations.TerrainPageIndex)
+			    && SetupToolbox("Building", Declarations.BuildingsPageIndex)
+			    && SetupToolbox("Unit", Declarations.UnitPageIndex)) {
 				
 				// The cursor is reset on both the success path and the failure path.
 				this.Cursor = Cursors.Default;

@@ -275,7 +275,7 @@ namespace Leveleditor
 		{
 			InvalidateTooltipCursor();
 			// Steps are 16 pixels. Zoom is clamped at 16 at the low end; at the high end it caps
-			// at 64 and is reset to MapTileSize.
+			// at MapTileSize.
 			zoomTileSize -= 16;//zoom 25%
 			if (zoomInButton.Enabled == false)
 			{
@@ -301,7 +301,7 @@ namespace Leveleditor
 				zoomOutButton.ForeColor = SystemColors.ControlText;
 				zoomOutButton.Enabled = true;
 			}
-			if (zoomTileSize >= 64)
+			if (zoomTileSize >= Declarations.MapTileSize)
 			{
 				zoomTileSize = Declarations.MapTileSize;
 				zoomInButton.Enabled = false;
@@ -532,7 +532,7 @@ namespace Leveleditor
 			if (toolboxTiles != null)
 			{
 				// Only the first toolbox list is cleared.
-				toolboxTiles[0].Clear();
+				toolboxTiles[Declarations.TerrainPageIndex].Clear();
 			}
 			layoutPanelTiles.Controls.Clear();
 			tilesWithUnitsPlayer1.Clear();
@@ -639,9 +639,9 @@ namespace Leveleditor
             // insert in clipboard with respect to layer  
             for (int i = 0; i < selectedTiles.Count; ++i)
 			{
-				indices[0] = mapTiles[selectedTiles[i]].GetIndexLookupTable(Declarations.TerrainPageIndex);
-				indices[1] = mapTiles[selectedTiles[i]].GetIndexLookupTable(Declarations.BuildingsPageIndex);
-				indices[2] = mapTiles[selectedTiles[i]].GetIndexLookupTable(Declarations.UnitPageIndex);
+				indices[Declarations.TerrainPageIndex] = mapTiles[selectedTiles[i]].GetIndexLookupTable(Declarations.TerrainPageIndex);
+				indices[Declarations.BuildingsPageIndex] = mapTiles[selectedTiles[i]].GetIndexLookupTable(Declarations.BuildingsPageIndex);
+				indices[Declarations.UnitPageIndex] = mapTiles[selectedTiles[i]].GetIndexLookupTable(Declarations.UnitPageIndex);
 				
 				MapTile mapTile = new MapTile();
 				if (layerForCopying == Declarations.GroundLayer ||  //copy ground only
@@ -649,7 +649,7 @@ namespace Leveleditor
 					layerForCopying == Declarations.GroundUnitsLayer || //copy ground and units
 					layerForCopying == Declarations.AllLayers) //copy all layers 
 				{
-					mapTile.SetIndexLookupTable(indices[0], Declarations.TerrainPageIndex);
+					mapTile.SetIndexLookupTable(indices[Declarations.TerrainPageIndex], Declarations.TerrainPageIndex);
 					mapTile.SetDirection(mapTiles[selectedTiles[i]].GetDirection());
 				}
 
@@ -658,7 +658,7 @@ namespace Leveleditor
 					layerForCopying == Declarations.BuildingsUnitsLayer || //copy buildings and units
 					layerForCopying == Declarations.AllLayers) //copy all layers
 				{
-					mapTile.SetIndexLookupTable(indices[1], Declarations.BuildingsPageIndex);
+					mapTile.SetIndexLookupTable(indices[Declarations.BuildingsPageIndex], Declarations.BuildingsPageIndex);
 					mapTile.SetBasisData(mapTiles[selectedTiles[i]].GetBasisData());
 				}
 
@@ -667,13 +667,13 @@ namespace Leveleditor
 					layerForCopying == Declarations.BuildingsUnitsLayer || // copy buildings and units
 					layerForCopying == Declarations.AllLayers) // copy all layers
 				{
-					mapTile.SetIndexLookupTable(indices[2], Declarations.UnitPageIndex);
+					mapTile.SetIndexLookupTable(indices[Declarations.UnitPageIndex], Declarations.UnitPageIndex);
 				}
 
 				if (!deleteAfterPaste)
 				{
 					// sort out copy of HQs
-					if (indices[1] == Declarations.HQId || indices[1] == Declarations.HQId+1)
+					if (indices[Declarations.BuildingsPageIndex] == Declarations.HQId || indices[Declarations.BuildingsPageIndex] == Declarations.HQId+1)
 					{
 						FwMessageBox fwmb = new FwMessageBox(nLocale("Headquarters not copied"), nLocale("Info"));
 						fwmb.Show();
