@@ -429,7 +429,7 @@ namespace Leveleditor
 			// Werte in die Datei.
 			string tileType = "";
 			int indexLookup = mapTiles[index].GetIndexLookupTable(Declarations.TerrainPageIndex);
-			tileType += System.Convert.ToString(lookupTable[indexLookup].id);
+			tileType += lookupTable[indexLookup].id;
 			string direction = "A-"; // always left
 			switch (mapTiles[index].GetDirection()) {
 				case MapTile.Direction.Up: direction = "B-"; break;
@@ -489,7 +489,7 @@ namespace Leveleditor
 					content += System.Convert.ToString(index);
 					content += "*";
 					for (int i = 0; i < basisData.Count; i++)
-						content += System.Convert.ToString(basisData[i]);
+						content += basisData[i];
 					content += "-";
 				}
 				else
@@ -539,10 +539,9 @@ namespace Leveleditor
 		{
 			XmlTextReader reader = new XmlTextReader(filename);
 			reader.XmlResolver = null;
-			string refID;
 			while (reader.Read()) {
 				if (reader.NodeType == XmlNodeType.Element) {
-					switch (refID = reader.Name) {
+					switch (reader.Name) {
 						case "MapProtocol":
 							mapVersion = "0.1";
 							reader.MoveToAttribute("version");
@@ -706,19 +705,16 @@ namespace Leveleditor
 			// Player elements are empty, so after the first one a single Read plus MoveToContent
 			// (which skips whitespace) reaches the second.
 			reader.Read();
-			string rs1, rs2;
 			string[] data1, data2;
 			if (reader.MoveToContent() == XmlNodeType.Element && reader.Name == "Player") {
 				reader.MoveToAttribute("data");
-				rs1 = reader.Value;
-				data1 = rs1.Split('-');
+				data1 = reader.Value.Split('-');
 				mapInfo.moneyPlayer1 = System.Convert.ToInt32(data1[1]);
 			}
 			reader.Read();
 			if (reader.MoveToContent() == XmlNodeType.Element && reader.Name == "Player") {
 				reader.MoveToAttribute("data");
-				rs2 = reader.Value;
-				data2 = rs2.Split('-');
+				data2 = reader.Value.Split('-');
 				mapInfo.moneyPlayer2 = System.Convert.ToInt32(data2[1]);
 			}
 		}
@@ -838,16 +834,14 @@ namespace Leveleditor
 		private void SetProjectDirectory()
 		{
 			const string userRoot = @"Software\Classes\FutureWars.Session\DefaultIcon";
-			RegistryKey resultKey = Registry.LocalMachine;
-			RegistryKey fwKey = resultKey.OpenSubKey(userRoot);
+			RegistryKey fwKey = Registry.LocalMachine.OpenSubKey(userRoot);
 			if (fwKey != null) {
 				try {
 					string rootDir = fwKey.GetValue("").ToString();
 					// If the icon path does not contain this suffix, IndexOf returns -1 and Remove
 					// throws, which lands in the catch below.
 					int position = rootDir.IndexOf("bin\\win32\\fw.ico");
-					string pathResult = rootDir.Remove(position);
-					preferences.projPath = pathResult;
+					preferences.projPath = rootDir.Remove(position);
 				}
 				catch (Exception) {
 					FwMessageBox messageBox = new FwMessageBox(nLocale("errorReadingRegistryKey"), nLocale("Error"));

@@ -17,8 +17,7 @@ namespace Leveleditor {
 			}
 
 			// invert xy values
-			PictureBox picture = pictureBox;
-			picture.PointToClient(new Point(e.X, e.Y));
+			pictureBox.PointToClient(new Point(e.X, e.Y));
 
 			// we drop something, calculate the maptile mouse points
 			Rectangle rect = TargetSquare(e.X, e.Y);
@@ -48,7 +47,7 @@ namespace Leveleditor {
 				copiedELsewhere.Show();
 			}
 			selectedTiles.Clear();
-			deleteAfterPaste = effect == DragDropEffects.Move ? true : false;
+			deleteAfterPaste = effect == DragDropEffects.Move;
 
 			// determine type then perform ram copy
 			if(SimulateCopying(mapTiles[dragOriginIndex], mapTiles[underMouse], layer)) {
@@ -80,8 +79,7 @@ namespace Leveleditor {
 		private Rectangle TargetSquare(int x, int y) {
 			// Integer division snaps the point to the tile grid. With zoomTileSize 32, x 70 gives
 			// 64.
-			Rectangle rect = new Rectangle((x / zoomTileSize) * zoomTileSize, (y / zoomTileSize) * zoomTileSize, zoomTileSize, zoomTileSize);
-			return rect;
+			return new Rectangle((x / zoomTileSize) * zoomTileSize, (y / zoomTileSize) * zoomTileSize, zoomTileSize, zoomTileSize);
 		}
 
 		private int GetMapIndexForRect(Rectangle rc) {
@@ -185,8 +183,7 @@ namespace Leveleditor {
 		private void pictureBox_MouseWheel(object sender, MouseEventArgs e) {
 			// Zoom only while the middle button is held. A positive delta zooms in.
 			if(e.Button == MouseButtons.Middle) {
-				int delta = e.Delta;
-				if(delta > 0) {
+				if(e.Delta > 0) {
 					ZoomIn(sender, e);
 					return;
 				}
@@ -524,19 +521,17 @@ namespace Leveleditor {
 				else if(toolButtonSelected != -1 && pageIndex == Declarations.TerrainPageIndex && 
 					toolButtonSelected <= Declarations.LastTerrainIndex) {
 						// rotate the cursor image of the selected tool button
-						string texture = pictureTooltipImage;
-						pictureBox.Cursor = CreateCursor(GetRotatedImage(texture));
+						pictureBox.Cursor = CreateCursor(GetRotatedImage(pictureTooltipImage));
 				}
 			}
 		}
 
 		private string GetRotatedImage(string texture) {
 			string trim, path;
-			string s = texture;
 			// The texture must contain a "." or Remove throws. Trailing rotation digits are
 			// stripped, and the result always ends in ".jpg".
-			int length = s.IndexOf(".");
-			trim = s.Remove(length);
+			int length = texture.IndexOf(".");
+			trim = texture.Remove(length);
 			char[] charsToTrim = {'0', '1', '2', '7', '8', '9'};
 			trim = trim.TrimEnd(charsToTrim);
 			path = trim;											// direction facing left

@@ -1074,9 +1074,7 @@ namespace Leveleditor
 		private int FindToolButtonIndex(ToolButton t, int page) {
 			// page must be a valid index into toolboxTiles, otherwise the indexer throws.
 			for (int i=0; i < this.toolboxTiles[page].Count; i++) {
-				// Casting to object forces a reference comparison, so only the same button
-				// instance matches, even if ToolButton overloads ==.
-				if ((object)this.toolboxTiles[page][i] == (object)t) {
+				if (this.toolboxTiles[page][i] == t) {
 					return i;
 				}
 			}

@@ -254,9 +254,9 @@ namespace Leveleditor
 				}
 			}
 			mapInfo.numUnitsPlayer1 = this.tilesWithUnitsPlayer1.Count;
-			this.unitsPlayer1Counter.Text = System.Convert.ToString((int)(mapInfo.maxUnitsPerPlayer - mapInfo.numUnitsPlayer1));
+			this.unitsPlayer1Counter.Text = System.Convert.ToString(mapInfo.maxUnitsPerPlayer - mapInfo.numUnitsPlayer1);
 			mapInfo.numUnitsPlayer2 = this.tilesWithUnitsPlayer2.Count;			
-			this.unitsPlayer2Counter.Text = System.Convert.ToString((int)(mapInfo.maxUnitsPerPlayer - mapInfo.numUnitsPlayer2));
+			this.unitsPlayer2Counter.Text = System.Convert.ToString(mapInfo.maxUnitsPerPlayer - mapInfo.numUnitsPlayer2);
 
 			if (pictureTooltipImage != null)
 			{
@@ -851,9 +851,8 @@ namespace Leveleditor
 			int diff = targetIndexForPaste - dragOriginIndex;
 			int diffX = (targetIndexForPaste % mapInfo.sizeX) - (dragOriginIndex % mapInfo.sizeX);
 			int diffY = (targetIndexForPaste / mapInfo.sizeX) - (dragOriginIndex / mapInfo.sizeX);
-			int layer = layerForCopying;
 
-			CopySelectedTiles(diff, diffX, diffY, layer);
+			CopySelectedTiles(diff, diffX, diffY, layerForCopying);
 			UpdateHQCounter();
 			UpdateUnitCounter();
 
