@@ -29,9 +29,9 @@ namespace Leveleditor
 		private Label unitsPlayer2Caption;
 		private Label unitsPlayer2Counter;
 		private CheckBox allLayersCheckbox;
-		private CheckBox layer1Checkbox;
-		private CheckBox layer2Checkbox;
-		private CheckBox layer3Checkbox;
+		private CheckBox groundLayerCheckbox;
+		private CheckBox buildingsLayerCheckbox;
+		private CheckBox unitsLayerCheckbox;
 		private TabControl tabControl1;
 		private FlowLayoutPanel layoutPanelTiles;
 		private FlowLayoutPanel layoutPanelBuildings;
@@ -97,9 +97,9 @@ namespace Leveleditor
 			unitsPlayer2Counter = AddSideLabel("0", 290, 34, 40);
 			allLayersCheckbox = AddLayerCheckbox("All layers", 70);
 			allLayersCheckbox.Checked = true;
-			layer1Checkbox = AddLayerCheckbox("Ground", 94);
-			layer2Checkbox = AddLayerCheckbox("Buildings", 118);
-			layer3Checkbox = AddLayerCheckbox("Units", 142);
+			groundLayerCheckbox = AddLayerCheckbox("Ground", 94);
+			buildingsLayerCheckbox = AddLayerCheckbox("Buildings", 118);
+			unitsLayerCheckbox = AddLayerCheckbox("Units", 142);
 			sidePanel.Controls.Add(overviewPictureBox);
 
 			tabControl1 = new TabControl();

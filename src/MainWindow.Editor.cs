@@ -272,7 +272,7 @@ namespace Leveleditor
 		/// <summary>
 		/// Redraws the tile and its four neighbours.
 		/// </summary>
-		private void RedrawAdjusting(int index)
+		private void RedrawAdjacent(int index)
 		{
 			int x = index % mapInfo.sizeX;
 			if (x > 0)

@@ -266,7 +266,7 @@ namespace Leveleditor {
 			mapTiles[index].SetIndexLookupTable(selectedItemIndex, pageIndex);
 			toolTip1.SetToolTip(mapTiles[index], lookupTable[selectedItemIndex].tooltip);
 			// Base data is only filled when the tile now holds a Base and the setup option is on.
-			if(IsBasisUnderMouse(mapTiles[index]) && this.applyBasisSetup) {
+			if(IsBasis(mapTiles[index]) && this.applyBasisSetup) {
 				mapTiles[index].SetBasisData(Declarations.productList);
 			}
 			RefreshMapTile(index);
@@ -316,8 +316,8 @@ namespace Leveleditor {
 					string text = lookupTable[index].tooltip;
 
 					// if the current mousover is above a base, re-evaluate map and update tooltip
-					if(pageIndex == Declarations.BuildingsPageIndex && IsBasisUnderMouse(mapTiles[underMouse])) {
-						text = text + "\n" + UpdateStatusLabelForBasis(underMouse);
+					if(pageIndex == Declarations.BuildingsPageIndex && IsBasis(mapTiles[underMouse])) {
+						text = text + "\n" + GetBasisProductsText(underMouse);
 					}
 
 					// without evaluation of changement te tooltip will jump all over the picture
@@ -345,7 +345,7 @@ namespace Leveleditor {
 					return;
 				}
 				// The base dialog opens only on the buildings page over a Base.
-				if(pageIndex == Declarations.BuildingsPageIndex && IsBasisUnderMouse(mapTiles[underMouse])) {
+				if(pageIndex == Declarations.BuildingsPageIndex && IsBasis(mapTiles[underMouse])) {
 					RunEditBasisDialog(underMouse);
 				}
 			}
@@ -498,7 +498,7 @@ namespace Leveleditor {
 			mapTiles[index].Select(!mapTiles[index].IsSelected());
 			gridGraphics.DrawRectangle(pen, mapTiles[index].GetRect());
 			pen.Dispose();
-			RedrawAdjusting(index);
+			RedrawAdjacent(index);
 			// Reassigning the image shows the outline drawn on gridGraphics.
 			pictureBox.Image = gridImage;
 
@@ -626,7 +626,7 @@ namespace Leveleditor {
 			pictureBox.Cursor = Cursors.Hand;
 		}
 
-		private bool IsBasisUnderMouse(MapTile m) {
+		private bool IsBasis(MapTile m) {
 			int indexBuilding = m.GetIndexLookupTable(Declarations.BuildingsPageIndex);
 			// Case-sensitive match on the lookup type.
 			if(indexBuilding > -1 && lookupTable[indexBuilding].type == "Base") {
@@ -635,7 +635,7 @@ namespace Leveleditor {
 			return false;
 		}
 
-		private bool IsBuildingUnderMouse(MapTile m) {
+		private bool HasBuilding(MapTile m) {
 			int indexBuilding = m.GetIndexLookupTable(Declarations.BuildingsPageIndex);
 			if(indexBuilding > -1) {
 				return true;
@@ -647,7 +647,7 @@ namespace Leveleditor {
 		/// Builds the text listing the unit types the base
 		/// produces, for visual help.
 		/// </summary>
-		private string UpdateStatusLabelForBasis(int index) {
+		private string GetBasisProductsText(int index) {
 			string sb = nLocale("Current base type");
 			List<string> tempProducts = mapTiles[index].GetBasisData();
 			// An empty product list returns the heading alone. Otherwise names are joined with ",

@@ -456,8 +456,8 @@ namespace Leveleditor
 					//set all bases to the same base-configuration 
 					for (int i = 0; i < mapTiles.Count; ++i)
 					{
-						// Only tiles passing IsBasisUnderMouse receive the shared configuration.
-						if (IsBasisUnderMouse(mapTiles[i]))
+						// Only tiles passing IsBasis receive the shared configuration.
+						if (IsBasis(mapTiles[i]))
 						{
 							mapTiles[i].SetBasisData(Declarations.productList);
 						}
@@ -586,7 +586,7 @@ namespace Leveleditor
 								int unitIndex = mapTiles[selectedTiles[i]].GetIndexLookupTable(Declarations.UnitPageIndex);
 								if (unitIndex != -1)
 								{
-									if (CanChangeTerrain(unitIndex, lookupIndex) && !IsBuildingUnderMouse(mapTiles[selectedTiles[i]]))
+									if (CanChangeTerrain(unitIndex, lookupIndex) && !HasBuilding(mapTiles[selectedTiles[i]]))
 									{
 										mapTiles[selectedTiles[i]].SetIndexLookupTable(lookupIndex, Declarations.TerrainPageIndex);
 									}
@@ -725,22 +725,22 @@ namespace Leveleditor
 			}
 			else
 			{
-				if (layer1Checkbox.Checked ||
-					layer2Checkbox.Checked ||
-					layer3Checkbox.Checked)
+				if (groundLayerCheckbox.Checked ||
+					buildingsLayerCheckbox.Checked ||
+					unitsLayerCheckbox.Checked)
 				{
-					if (layer1Checkbox.Checked)
+					if (groundLayerCheckbox.Checked)
 					{
 						// Layer values are added together, so combined constants such as
 						// GroundBuildingsLayer must equal the sum of their parts. With nothing
 						// checked the result is 0, which matches no layer and copies nothing.
 						layer += Declarations.GroundLayer;
 					}
-					if (layer2Checkbox.Checked)
+					if (buildingsLayerCheckbox.Checked)
 					{
 						layer += Declarations.BuildingLayer;
 					}
-					if (layer3Checkbox.Checked)
+					if (unitsLayerCheckbox.Checked)
 					{
 						layer += Declarations.UnitsLayer;
 					}
@@ -764,7 +764,7 @@ namespace Leveleditor
 				{
 					UpdateBorderForTile(targetIndexForPaste, preferences.selectedTile);
 				}
-				RedrawAdjusting(targetIndexForPaste);
+				RedrawAdjacent(targetIndexForPaste);
 			}
 
 			mapTiles[mapIndex].Select(true);
@@ -813,7 +813,7 @@ namespace Leveleditor
 			if (!deleteAfterPaste)
 			{
 				if (allLayersCheckbox.Checked ||
-					layer3Checkbox.Checked ||
+					unitsLayerCheckbox.Checked ||
 					pageIndex == Declarations.UnitPageIndex)
 				{
 					int unitCounterPlayer1 = CountUnits(selectedTiles, 1);

@@ -61,7 +61,7 @@ namespace Leveleditor.Tests
 			Assert.Equal(new[] { "A", "E" }, Tile(2).GetBasisData());
 			Assert.Equal(new[] { "A", "E" }, Tile(3).GetBasisData());
 			Assert.True(Declarations.applyAllBases);
-			Assert.Equal("Can build: Guardian, Terrain Tank", Call("UpdateStatusLabelForBasis", 3));
+			Assert.Equal("Can build: Guardian, Terrain Tank", Call("GetBasisProductsText", 3));
 			Declarations.applyAllBases = false;
 			Declarations.productList.Clear();
 		}

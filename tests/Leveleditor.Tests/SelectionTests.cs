@@ -101,7 +101,7 @@ namespace Leveleditor.Tests
 			Key(Keys.Escape);
 			Click(17); Click(18);
 			Field<CheckBox>("allLayersCheckbox").Checked = false;
-			Field<CheckBox>("layer3Checkbox").Checked = true;
+			Field<CheckBox>("unitsLayerCheckbox").Checked = true;
 			CopySelection(true);
 			Assert.Equal(-1, Unit(17));
 			PasteAt(61);
@@ -147,13 +147,13 @@ namespace Leveleditor.Tests
 			Key(Keys.Escape);
 			Click(20); Click(21);
 			Field<CheckBox>("allLayersCheckbox").Checked = false;
-			Field<CheckBox>("layer3Checkbox").Checked = true;
+			Field<CheckBox>("unitsLayerCheckbox").Checked = true;
 			Key(Keys.Delete);
 			Assert.Equal(-1, Unit(20));
 			Assert.Equal(27, Building(20));
 			Assert.Equal("20", Field<Label>("unitsPlayer1Counter").Text);
 			Click(21);
-			Field<CheckBox>("layer2Checkbox").Checked = true;
+			Field<CheckBox>("buildingsLayerCheckbox").Checked = true;
 			Key(Keys.Delete);
 			Assert.Equal(-1, Building(21));
 			Assert.False(Info.hasHQ1);
