@@ -585,10 +585,10 @@ namespace Leveleditor
 			// bereits vollständig eingelesen. Diese Methode liest nun die Informationen
 			// über den Karteninhalt aus und dekodiert diese.
 			mapTiles = new List<MapTile>();
-			string code1, code2;
+			string terrainId, code;
 			List<string> basisData = new List<string>();
 			MapTile.Direction dir = MapTile.Direction.Left;
-			code1 = code2 = "";
+			terrainId = code = "";
 
 			// Einlessen der Basisinformationen (Name der Karte, Anzahl der Einheiten pro Spieler und
 			// der Kartengröße)
@@ -613,15 +613,15 @@ namespace Leveleditor
 
 			// Einlessen der Terraininfos je Karteneintrag
 			reader.MoveToAttribute("Tile");
-			string[] test = reader.Value.Split('-');
+			string[] tileInfo = reader.Value.Split('-');
 			// Every entry ends with '-', so the last split element is empty and is skipped by the
 			// Length - 1 bound.
-			for(int i = 0; i < test.Length - 1; i++) {
+			for(int i = 0; i < tileInfo.Length - 1; i++) {
 				// Each tile entry is a terrain id followed by one direction letter. Only the last
 				// character is the direction, so terrain ids may be longer than one character.
-				code1 = test[i].Substring(0, test[i].Length - 1);
-				code2 = test[i].Substring(test[i].Length - 1, 1);
-				switch (code2) {
+				terrainId = tileInfo[i].Substring(0, tileInfo[i].Length - 1);
+				code = tileInfo[i].Substring(tileInfo[i].Length - 1, 1);
+				switch (code) {
 					case "A": dir = MapTile.Direction.Left; break;
 					case "B": dir = MapTile.Direction.Up; break;
 					case "C": dir = MapTile.Direction.Right; break;
@@ -629,31 +629,31 @@ namespace Leveleditor
 				}
 
 				MapTile mapTile = new MapTile(dir);
-				mapTile.SetIndexLookupTable(FindLookupIndexById(code1, "Terrain"), Declarations.TerrainPageIndex);
+				mapTile.SetIndexLookupTable(FindLookupIndexById(terrainId, "Terrain"), Declarations.TerrainPageIndex);
 				mapTiles.Add(mapTile);
 			}
 
 			// Gebäude
 			reader.MoveToAttribute("Building");
-			string[] res = reader.Value.Split('-');
-			for (int i = 0; i < res.Length -1; i++) {
-				code2 = res[i].Substring(res[i].Length - 2, 1);
+			string[] buildingInfo = reader.Value.Split('-');
+			for (int i = 0; i < buildingInfo.Length -1; i++) {
+				code = buildingInfo[i].Substring(buildingInfo[i].Length - 2, 1);
 				// A building entry is the tile index, then a one-character id, then a one-digit
 				// owner, then '-'. For example "12C1-" gives tile 12, id "C", owner 1, so ids
 				// written to the file must be exactly one character long.
-				int tileId = System.Convert.ToInt32(res[i].Substring(0, res[i].Length - 2));
-				int owner = System.Convert.ToInt32(res[i].Substring(res[i].Length - 1, 1));
-				int indexLookup = FindLookupIndexById(code2, "Building");
+				int tileIndex = System.Convert.ToInt32(buildingInfo[i].Substring(0, buildingInfo[i].Length - 2));
+				int owner = System.Convert.ToInt32(buildingInfo[i].Substring(buildingInfo[i].Length - 1, 1));
+				int indexLookup = FindLookupIndexById(code, "Building");
 				// Owner variants are found by offset from the row that matches the id. For other
 				// buildings, owner 0 is that row itself. For a headquarters, owner 1 lands on that
 				// row.
 				if (lookupTable[indexLookup].type != "Headquarters")
-					mapTiles[tileId].SetIndexLookupTable(indexLookup + owner, Declarations.BuildingsPageIndex);
+					mapTiles[tileIndex].SetIndexLookupTable(indexLookup + owner, Declarations.BuildingsPageIndex);
 				else
-					mapTiles[tileId].SetIndexLookupTable(indexLookup + owner - 1, Declarations.BuildingsPageIndex);
+					mapTiles[tileIndex].SetIndexLookupTable(indexLookup + owner - 1, Declarations.BuildingsPageIndex);
 				// Every building read from the file starts with its must-capture flag cleared;
 				// CaptureBuildings below sets it again.
-				mapTiles[tileId].SetMustCapture(false);
+				mapTiles[tileIndex].SetMustCapture(false);
 			}
 			reader.MoveToAttribute("CaptureBuildings");
 			if (reader.Name == "CaptureBuildings") {
@@ -665,20 +665,20 @@ namespace Leveleditor
 			reader.MoveToAttribute("Unit");
 			string[] unitInfo = reader.Value.Split('-');
 			for (int i = 0; i < unitInfo.Length - 1; i++) {
-				code2 = unitInfo[i].Substring(unitInfo[i].Length - 2, 1);
-				int tileId = System.Convert.ToInt32(unitInfo[i].Substring(0, unitInfo[i].Length - 2));
+				code = unitInfo[i].Substring(unitInfo[i].Length - 2, 1);
+				int tileIndex = System.Convert.ToInt32(unitInfo[i].Substring(0, unitInfo[i].Length - 2));
 				int owner = System.Convert.ToInt32(unitInfo[i].Substring(unitInfo[i].Length - 1, 1));
 				// Units use the same offset as headquarters: owner 1 is the row found by id, and
 				// owner 2 is the row after it.
-				int indexLookup = FindLookupIndexById(code2, "Unit") + owner - 1;
-				mapTiles[tileId].SetIndexLookupTable(indexLookup, Declarations.UnitPageIndex);
+				int indexLookup = FindLookupIndexById(code, "Unit") + owner - 1;
+				mapTiles[tileIndex].SetIndexLookupTable(indexLookup, Declarations.UnitPageIndex);
 				// Which player's list the unit joins depends on its tooltip containing the
 				// localized player text, not on the lookup owner field. Changing those
 				// translations changes how loaded units are counted.
 				if (lookupTable[indexLookup].tooltip.Contains(nLocale("Spieler1")))
-					tilesWithUnitsPlayer1.Add(tileId);
+					tilesWithUnitsPlayer1.Add(tileIndex);
 				else if (lookupTable[indexLookup].tooltip.Contains(nLocale("Spieler2")))
-					tilesWithUnitsPlayer2.Add(tileId);
+					tilesWithUnitsPlayer2.Add(tileIndex);
 			}
 
 			// Basis: Basisinformationen
@@ -691,10 +691,10 @@ namespace Leveleditor
 				for (int i = 0; i < basisInfo.Length - 1; i++) {
 					// A Basis entry is "index*chars"; each character becomes one separate basis
 					// data item.
-					string[] matrix = basisInfo[i].Split('*');
-					int index = System.Convert.ToInt32(matrix[0]);
-					for (int j = 0; j < matrix[1].Length; j++) {
-						mapTiles[index].AddBasisData(matrix[1].Substring(j, 1));
+					string[] basisEntry = basisInfo[i].Split('*');
+					int index = System.Convert.ToInt32(basisEntry[0]);
+					for (int j = 0; j < basisEntry[1].Length; j++) {
+						mapTiles[index].AddBasisData(basisEntry[1].Substring(j, 1));
 					}
 				}
 			}

@@ -43,8 +43,8 @@ namespace Leveleditor {
 			// can only move headquarters, not copy them
 			if(indexLookup[Declarations.BuildingsPageIndex] != -1 && lookupTable[indexLookup[Declarations.BuildingsPageIndex]].type == "Headquarters" && effect == DragDropEffects.Copy) {
 				effect = DragDropEffects.Move;
-				FwMessageBox copiedELsewhere = new FwMessageBox(nLocale("Headquarters not copied"), nLocale("Info"));
-				copiedELsewhere.Show();
+				FwMessageBox hqNotCopied = new FwMessageBox(nLocale("Headquarters not copied"), nLocale("Info"));
+				hqNotCopied.Show();
 			}
 			selectedTiles.Clear();
 			deleteAfterPaste = effect == DragDropEffects.Move;
@@ -53,12 +53,12 @@ namespace Leveleditor {
 			if(SimulateCopying(mapTiles[dragOriginIndex], mapTiles[underMouse], layer)) {
 				CopyToClipboard();
 				// Offsets from drag origin to drop target. With sizeX 10, origin 12 and target 35:
-				// startIndex 23, rows 5-2 = 3 (column difference), column 3-1 = 2 (row
+				// diff 23, diffX 5-2 = 3 (column difference), diffY 3-1 = 2 (row
 				// difference).
-				int startIndex = underMouse - dragOriginIndex;
-				int rows = (underMouse % mapInfo.sizeX) - (dragOriginIndex % mapInfo.sizeX);
-				int column = (underMouse / mapInfo.sizeX) - (dragOriginIndex / mapInfo.sizeX);
-				CopySelectedTiles(startIndex, rows, column, layer);
+				int diff = underMouse - dragOriginIndex;
+				int diffX = (underMouse % mapInfo.sizeX) - (dragOriginIndex % mapInfo.sizeX);
+				int diffY = (underMouse / mapInfo.sizeX) - (dragOriginIndex / mapInfo.sizeX);
+				CopySelectedTiles(diff, diffX, diffY, layer);
 				UpdateHQCounter();
 				UpdateUnitCounter();
 			}
@@ -94,24 +94,24 @@ namespace Leveleditor {
 		}
 
 		private void FindTilesWithinRect(int firstMapIndex, int lastMapIndex) {
-			int position;
+			int sortedFirstMapIndex;
 			int sortedSecondMapIndex;
-			SortCorners(ref firstMapIndex, ref lastMapIndex, out position, out sortedSecondMapIndex);
+			SortCorners(ref firstMapIndex, ref lastMapIndex, out sortedFirstMapIndex, out sortedSecondMapIndex);
 
 			// Selection width minus one in columns. With sizeX 10, first 12 and last 35: stride 3,
 			// so rows starting at 12, 22 and 32 each add four tiles, ending at 35.
-			int stride = (sortedSecondMapIndex % mapInfo.sizeX) - (position % mapInfo.sizeX);
-			int ypos = position;
-			int xpos;
+			int stride = (sortedSecondMapIndex % mapInfo.sizeX) - (sortedFirstMapIndex % mapInfo.sizeX);
+			int index = sortedFirstMapIndex;
+			int rowStart;
 		
 			int times = 0;
-			while(ypos < sortedSecondMapIndex) {
-				ypos = position + (times * mapInfo.sizeX);				// true row position in array
-				// ypos runs across the row and xpos holds the row start. The outer loop stops once
-				// ypos has passed the last corner.
-				for(xpos = ypos; ypos <= xpos + stride; ypos++) {		// xpos keeps the row start position
-					selectedTiles.Add(ypos);
-					mapTiles[ypos].Select(true);
+			while(index < sortedSecondMapIndex) {
+				index = sortedFirstMapIndex + (times * mapInfo.sizeX);				// true row position in array
+				// index runs across the row and rowStart holds the row start. The outer loop stops
+				// once index has passed the last corner.
+				for(rowStart = index; index <= rowStart + stride; index++) {
+					selectedTiles.Add(index);
+					mapTiles[index].Select(true);
 				}
 				times++;
 			}
@@ -648,17 +648,17 @@ namespace Leveleditor {
 		/// produces, for visual help.
 		/// </summary>
 		private string GetBasisProductsText(int index) {
-			string sb = nLocale("Current base type");
-			List<string> tempProducts = mapTiles[index].GetBasisData();
+			string text = nLocale("Current base type");
+			List<string> products = mapTiles[index].GetBasisData();
 			// An empty product list returns the heading alone. Otherwise names are joined with ",
 			// ".
-			for(int i = 0; i < tempProducts.Count; i++) {
+			for(int i = 0; i < products.Count; i++) {
 				if(i > 0) {
-					sb += ", ";
+					text += ", ";
 				}
-				sb += nLocale(FindUnitTypeById(tempProducts[i]));
+				text += nLocale(FindUnitTypeById(products[i]));
 			}
-			return sb;
+			return text;
 		}
 
 		/// <summary>

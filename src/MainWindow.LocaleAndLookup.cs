@@ -656,7 +656,7 @@ namespace Leveleditor
 			int iTerrainMap = -1;
 			int iTerrainName = -1;
 			int iTemplateTexture = -1;
-			int iConstructionTexture = -1;
+			int iTerrainId = -1;
 			int iTerrainType = -1;
 			
 			// determine field indices
@@ -674,7 +674,7 @@ namespace Leveleditor
 						iTerrainName = i;
 						break;
 					case "TerrainId":
-						iConstructionTexture = i;
+						iTerrainId = i;
 						break;
 					case "TerrainName":
 						iTerrainType = i;
@@ -693,7 +693,7 @@ namespace Leveleditor
 				// A row with fewer cells than the header leaves the fields of the missing columns
 				// unset.
 				for (int s = 0; s < tileData.Length; ++s) {
-					if (s == iConstructionTexture) {
+					if (s == iTerrainId) {
 						tile.id = tileData[s];
 					}
 					else if (s == iTerrainName) {
@@ -737,7 +737,7 @@ namespace Leveleditor
 			int iBuildingMap = -1;
 			int iBuildingName = -1;
 			int iTemplateTexture = -1;
-			int iConstructionTexture = -1;
+			int iBuildingId = -1;
 			int iBuildingType = -1;
 			
 			// determine field indices
@@ -753,7 +753,7 @@ namespace Leveleditor
 						iBuildingName = i;
 						break;
 					case "BuildingId":
-						iConstructionTexture = i;
+						iBuildingId = i;
 						break;
 					case "BuildingName":
 						iBuildingType = i;
@@ -770,7 +770,7 @@ namespace Leveleditor
 				tile.category = "Building";
 				
 				for (int s = 0; s < tileData.Length; ++s) {
-					if (s == iConstructionTexture) {
+					if (s == iBuildingId) {
 						tile.id = tileData[s];	// building id
 					}
 					else if (s == iBuildingName) {
@@ -828,21 +828,21 @@ namespace Leveleditor
 				}
 				else {
 					// add red and blue tiles for normal buildings, clone neutral
-					Declarations.TileLookup LookupClone = new Declarations.TileLookup();
-					LookupClone.category = "Building";
-					LookupClone.id = tile.id;
-					LookupClone.type = tile.type;
-					LookupClone.owner = 1;
-					LookupClone.tooltip = tile.tooltip;
-						LookupClone.tooltip = this.MyReplace(LookupClone.tooltip, MainWindow.nLocale("neutral"), MainWindow.nLocale("Spieler1"));
-					LookupClone.templateTexture = tile.templateTexture;
+					Declarations.TileLookup LookupBlue = new Declarations.TileLookup();
+					LookupBlue.category = "Building";
+					LookupBlue.id = tile.id;
+					LookupBlue.type = tile.type;
+					LookupBlue.owner = 1;
+					LookupBlue.tooltip = tile.tooltip;
+						LookupBlue.tooltip = this.MyReplace(LookupBlue.tooltip, MainWindow.nLocale("neutral"), MainWindow.nLocale("Spieler1"));
+					LookupBlue.templateTexture = tile.templateTexture;
 						// The first ".png" is replaced and the rest of the path is cut off.
 						// Example: "city.png" becomes "city_blue.png".
-						LookupClone.templateTexture = this.MyReplace(LookupClone.templateTexture, ".png", "_blue.png");
-					LookupClone.mapTexture = tile.mapTexture;
-						LookupClone.mapTexture = this.MyReplace(LookupClone.mapTexture, ".jpg", "_blue.jpg");
+						LookupBlue.templateTexture = this.MyReplace(LookupBlue.templateTexture, ".png", "_blue.png");
+					LookupBlue.mapTexture = tile.mapTexture;
+						LookupBlue.mapTexture = this.MyReplace(LookupBlue.mapTexture, ".jpg", "_blue.jpg");
 						
-					MainWindow.lookupTable.Add(LookupClone);
+					MainWindow.lookupTable.Add(LookupBlue);
 					
 					Declarations.TileLookup LookupRed = new Declarations.TileLookup();
 					LookupRed.category = "Building";
@@ -904,7 +904,7 @@ namespace Leveleditor
 			int iUnitMap = -1;
 			int iUnitName = -1;
 			int iTemplateTexture = -1;
-			int iConstructionTexture = -1;
+			int iUnitId = -1;
 			int iUnitType = -1;
 			
 			// determine field indices
@@ -920,7 +920,7 @@ namespace Leveleditor
 						iUnitName = i;
 						break;
 					case "UnitId":
-						iConstructionTexture = i;
+						iUnitId = i;
 						break;
 					case "UnitName":
 						iUnitType = i;
@@ -940,7 +940,7 @@ namespace Leveleditor
 				tile.owner = 1;	// blue units are default
 				
 				for (int s = 0; s < tileData.Length; ++s) {
-					if (s == iConstructionTexture) {
+					if (s == iUnitId) {
 						tile.id = tileData[s];	// unit id
 					}
 					else if (s == iUnitName) {

@@ -881,18 +881,18 @@ namespace Leveleditor
 				if (targetIndex >= 0 && targetIndex < mapTiles.Count &&
 					IsInsideMap(targetIndex, originIndex, diffX, diffY))
 				{
-					Boolean test = false;
+					Boolean copyPossible = false;
 					if (deleteAfterPaste)
 					{
-						test = SimulateCopying(backupMovedTiles[index], mapTiles[targetIndex], layer); 
+						copyPossible = SimulateCopying(backupMovedTiles[index], mapTiles[targetIndex], layer); 
 					}
 					else
 					{
-						test = SimulateCopying(mapTiles[originIndex], mapTiles[targetIndex], layer);
+						copyPossible = SimulateCopying(mapTiles[originIndex], mapTiles[targetIndex], layer);
 					}
 										
 						
-					if (test) //OK, copy is possible
+					if (copyPossible)
 					{
 						// Base data of the target is cleared only when the building layer is
 						// copied.
